@@ -2925,8 +2925,8 @@ namespace SelbeRel._0_
             System.IO.DirectoryInfo[] directories = dInfo.GetDirectories();
             foreach (DirectoryInfo info in directories)
             {
-                CreateTarGZ(tgzTmpPath + info + ".tgz", tgzTmpPath + info);
-                Directory.Delete(tgzTmpPath + info, true);
+                CreateTarGZ(tgzTmpPath + info.Name + ".tgz", info.FullName);
+                Directory.Delete(tgzTmpPath + info.Name, true);
             }
             globalVar.mailCount = globalVar.totMail;
             MessageBox.Show("Conversion Done Successfully!" + Environment.NewLine + "Your Output files are saved in your selected location", "BelvoTo Outlook Export", MessageBoxButtons.OK, MessageBoxIcon.Information);

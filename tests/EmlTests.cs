@@ -65,5 +65,14 @@ namespace SelbeRel._0_.Tests
             Assert.Contains("First", File.ReadAllText(output + "/Re BudgetQ1.eml"));
             Assert.Contains("Second", File.ReadAllText(output + "/Re BudgetQ1(1).eml"));
         }
+
+        [Fact]
+        public void AnErrorInAConversionIsShownAndEndsTheRun()
+        {
+            Harness.Prepare("EML", Harness.NewFolder() + "/Missing.pst", "/Inbox");
+
+            Assert.Contains("Conversion failed", Harness.Run());
+            Assert.True(globalVar.frmClose);
+        }
     }
 }

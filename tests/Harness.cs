@@ -46,6 +46,18 @@ namespace SelbeRel._0_.Tests
             return Attachment(name, Encoding.UTF8.GetBytes(text));
         }
 
+        public static XElement Contact(string name, string mobile, string home, string email)
+        {
+            return new XElement("Message", new XAttribute("MessageClass", "IPM.Contact"), new XAttribute("DisplayName", name),
+                new XAttribute("MobileTelephoneNumber", mobile), new XAttribute("HomeTelephoneNumber", home), new XAttribute("EmailAddress", email));
+        }
+
+        public static XElement Appointment(string subject, string start, string end)
+        {
+            return new XElement("Message", new XAttribute("MessageClass", "IPM.Appointment"), new XAttribute("Subject", subject),
+                new XAttribute("StartDate", start), new XAttribute("EndDate", end), new XAttribute("Location", "Room 2"));
+        }
+
         /// <summary>
         /// Two messages in Inbox, the first with a text attachment, and a subfolder
         /// </summary>

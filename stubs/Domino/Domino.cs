@@ -2,6 +2,7 @@
 // template succeeds; CreateFromTemplate creates the database file at the path given; each saved
 // document is appended to that file as text: its items, MIME headers, body, the names of its
 // embedded attachments and the folder it was put in.
+using System;
 using System.IO;
 using System.Text;
 
@@ -108,7 +109,7 @@ namespace Domino
 
         public void PutInFolder(string folder, bool createOnFail)
         {
-            File.AppendAllText(path, "Folder: " + folder + "\r\n\r\n");
+            File.AppendAllText(path, "Folder: " + folder + Environment.NewLine + Environment.NewLine);
         }
     }
 

@@ -1,0 +1,88 @@
+using System.IO;
+using System.Linq;
+using Aspose.Email.Storage.Pst;
+using Xunit;
+
+namespace SelbeRel._0_.Tests
+{
+    public class ContactTests
+    {
+        /// <summary>
+        /// Inbox with mail, Contacts with two contacts, Calendar with two appointments
+        /// </summary>
+        private static string Store()
+        {
+            return Harness.Store(Harness.NewFolder(), "Mailbox.pst",
+                Harness.Folder("Inbox", "IPF.Note", Harness.Mail("Lunch", "2024-03-04T12:30:00", "<p>At one.</p>")),
+                Harness.Folder("Contacts", "IPF.Contact",
+                    Harness.Contact("Carol White", "555-0101", "555-0102", "carol@example.com"),
+                    Harness.Contact("Dan Brown", "555-0201", "555-0202", "dan@example.com")),
+                Harness.Folder("Calendar", "IPF.Appointment",
+                    Harness.Appointment("Design review", "2024-03-05T14:00:00", "2024-03-05T15:00:00"),
+                    Harness.Appointment("Retrospective", "2024-03-08T09:30:00", "2024-03-08T10:00:00")));
+        }
+
+        private static string Convert(string format, string folder)
+        {
+            Harness.Prepare(format, Store(), folder);
+            return Harness.RunToOutput() + "/" + format + "/Mailbox";
+        }
+
+        [Fact]
+        public void VcfWritesAVCardForEachContact()
+        {
+            string output = Convert("VCF", "/Contacts") + "/Contacts/";
+            string card = File.ReadAllText(output + "Carol White.vcf");
+
+            Assert.StartsWith("BEGIN:VCARD\r\nVERSION:3.0\r\n", card);
+            Assert.Contains("\r\nFN:Carol White\r\nTEL;TYPE=CELL:555-0101\r\nTEL;TYPE=HOME:555-0102\r\nEMAIL;TYPE=INTERNET:carol@example.com\r\nEND:VCARD", card);
+            Assert.Contains("FN:Dan Brown", File.ReadAllText(output + "Dan Brown.vcf"));
+        }
+
+        [Fact]
+        public void VcfOfAMailFolderWritesNoContact()
+        {
+            string output = Convert("VCF", "/Inbox");
+
+            Assert.Empty(Directory.GetFileSystemEntries(output));
+        }
+
+        [Fact]
+        public void CsvWritesAHeaderAndARowForEachContact()
+        {
+            string[] lines = File.ReadAllLines(Convert("CSV", "/Contacts") + "/Contacts.csv");
+
+            Assert.Equal(new[]
+            {
+                "Name,Phone,Home Phone,Email,Company,Job Title",
+                "Carol White ,555-0101 ,555-0102,carol@example.com,,",
+                "Dan Brown ,555-0201 ,555-0202,dan@example.com,,"
+            }, lines);
+        }
+
+        [Fact]
+        public void PstWritesANewStoreWithTheContacts()
+        {
+            string output = Convert("PST", "/Contacts");
+
+            using (PersonalStorage pst = PersonalStorage.FromFile(output + ".pst"))
+            {
+                FolderInfo contacts = pst.RootFolder.GetSubFolder("Contacts");
+                Assert.Equal(new[] { "Carol White", "Dan Brown" }, contacts.GetContents()
+                    .Select(info => ((Aspose.Email.Mapi.MapiContact)pst.ExtractMessage(info).ToMapiMessageItem()).NameInfo.DisplayName));
+            }
+        }
+
+        [Fact]
+        public void IcsWritesAnEventForEachAppointment()
+        {
+            string output = Convert("ICS", "/Calendar") + "/Calendar/";
+            string ics = File.ReadAllText(output + "Design review.ics");
+
+            Assert.StartsWith("BEGIN:VCALENDAR\r\n", ics);
+            Assert.Contains("\r\nBEGIN:VEVENT\r\n", ics);
+            Assert.Contains("\r\nSUMMARY:Design review\r\nDTSTART:20240305T140000\r\nDTEND:20240305T150000\r\nLOCATION:Room 2\r\n", ics);
+            Assert.Contains("DTSTART:20240308T093000", File.ReadAllText(output + "Retrospective.ics"));
+        }
+    }
+}
