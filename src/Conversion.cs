@@ -3435,7 +3435,8 @@ namespace SelbeRel._0_
             {
                 string outMergeFile = savePath + "\\" + fileName + ".pdf";
                 Document document = new Document();
-                iTextSharp.text.pdf.PdfCopy writer = new iTextSharp.text.pdf.PdfCopy(document, new System.IO.FileStream(outMergeFile, System.IO.FileMode.Create));
+                System.IO.FileStream output = new System.IO.FileStream(outMergeFile, System.IO.FileMode.Create);
+                iTextSharp.text.pdf.PdfCopy writer = new iTextSharp.text.pdf.PdfCopy(document, output);
                 if (writer == null)
                 {
                     return;
@@ -3456,6 +3457,7 @@ namespace SelbeRel._0_
                     }
                     writer.Close();
                     document.Close();
+                    output.Close();
                     if (Directory.Exists(getPath)) // Clear temporary directory files
                     {
                         DirectoryInfo F = new DirectoryInfo(getPath);
@@ -3497,7 +3499,7 @@ namespace SelbeRel._0_
                 string[] array = Directory.GetFiles(tmpPath);
                 foreach (string path in array)
                 {
-                    if (path != tmpPath + "ushu.pdf")
+                    if (System.IO.Path.GetFileName(path) != "ushu.pdf")
                     {
                         iTextSharp.text.pdf.PdfFileSpecification pdfSpec = iTextSharp.text.pdf.PdfFileSpecification.FileEmbedded(writer, path, path, null);
                         writer.AddFileAttachment(pdfSpec);

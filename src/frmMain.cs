@@ -257,9 +257,10 @@ namespace SelbeRel._0_
             globalVar.frmClose = false;
             Thread thread = new Thread(RunConversion) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
             using (frmProgress progress = new frmProgress())
             {
+                // Started once the progress window is up: under Mono, a dialog disables every open form, even another thread's
+                progress.Shown += (s, a) => thread.Start();
                 progress.ShowDialog(this);
             }
         }

@@ -49,12 +49,15 @@ namespace SelbeRel._0_.Tests
         }
 
         [Fact]
-        public void SinglePdfJoinsTheFolderIntoOnePdfNamedAfterIt()
+        public void SinglePdfJoinsTheFolderIntoOnePdfWithTheEmbeddedAttachments()
         {
-            string output = Convert(false, true, false);
+            string output = Convert(true, true, false);
+            string pdf = File.ReadAllText(output + "/../Inbox.pdf");
 
             Assert.Equal(2, new PdfReader(output + "/../Inbox.pdf").NumberOfPages);
-            Assert.Empty(Directory.GetFiles(output, "*.pdf"));
+            Assert.Contains("figures.txt", pdf);
+            Assert.DoesNotContain("ushu.pdf", pdf);
+            Assert.False(Directory.Exists(output));
         }
 
         [Fact]
