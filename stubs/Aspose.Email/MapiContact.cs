@@ -1,6 +1,5 @@
 // Stand-in for Aspose.Email's MapiContact and Contact: a contact of the plain stand-in store,
 // saved for real as vCard 3.0 text.
-using System;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
