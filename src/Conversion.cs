@@ -3765,6 +3765,7 @@ namespace SelbeRel._0_
             }
             else
             {
+                string destPathForPst = null;
                 foreach (string msgPol in globalVar.pstPath)
                 {
                     if (globalVar.stop)
@@ -3781,7 +3782,7 @@ namespace SelbeRel._0_
                         str = str.Substring(0, str.LastIndexOf("."));
                         globalVar.currentFile = str + ".ost";
                         Directory.CreateDirectory(destPath + str);
-                        destPath = destPath + str + "\\";
+                        destPathForPst = destPath + str + "\\";
                         pst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(msgPol);
                     }
                     else
@@ -3789,7 +3790,7 @@ namespace SelbeRel._0_
                         if (msgPol.Contains("Contact"))
                         {
                             Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection = pst.RootFolder.GetSubFolders();
-                            subVcf(folderInfoCollection, msgPol, destPath, pst);
+                            subVcf(folderInfoCollection, msgPol, destPathForPst, pst);
                         }
                     }
                 }
@@ -3926,6 +3927,7 @@ namespace SelbeRel._0_
             }
             else
             {
+                string destPathForPst = null;
                 foreach (string msgPol in globalVar.pstPath)
                 {
                     if (globalVar.stop)
@@ -3942,7 +3944,7 @@ namespace SelbeRel._0_
                         str = str.Substring(0, str.LastIndexOf("."));
                         globalVar.currentFile = str + ".ost";
                         Directory.CreateDirectory(destPath + str);
-                        destPath = destPath + str + "\\";
+                        destPathForPst = destPath + str + "\\";
                         pst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(msgPol);
                     }
                     else
@@ -3950,7 +3952,7 @@ namespace SelbeRel._0_
                         if (msgPol.Contains("Contact"))
                         {
                             Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection = pst.RootFolder.GetSubFolders();
-                            subCsv(folderInfoCollection, msgPol, destPath, pst);
+                            subCsv(folderInfoCollection, msgPol, destPathForPst, pst);
                         }
                     }
                 }
@@ -4293,6 +4295,7 @@ namespace SelbeRel._0_
             }
             else
             {
+                string destPathForPst = null;
                 foreach (string msgPol in globalVar.pstPath)
                 {
                     if (globalVar.stop)
@@ -4309,7 +4312,7 @@ namespace SelbeRel._0_
                         str = str.Substring(0, str.LastIndexOf("."));
                         globalVar.currentFile = str + ".ost";
                         Directory.CreateDirectory(destPath + str);
-                        destPath = destPath + str + "\\";
+                        destPathForPst = destPath + str + "\\";
                         pst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(msgPol);
                     }
                     else
@@ -4317,7 +4320,7 @@ namespace SelbeRel._0_
                         if (msgPol.Contains("Calendar"))
                         {
                             Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection = pst.RootFolder.GetSubFolders();
-                            subIcs(folderInfoCollection, msgPol, destPath, pst);
+                            subIcs(folderInfoCollection, msgPol, destPathForPst, pst);
                         }
                     }
                 }

@@ -10,9 +10,9 @@ namespace SelbeRel._0_.Tests
         /// <summary>
         /// Inbox with mail, Contacts with two contacts, Calendar with two appointments
         /// </summary>
-        private static string Store()
+        private static string Store(string name)
         {
-            return Harness.Store(Harness.NewFolder(), "Mailbox.pst",
+            return Harness.Store(Harness.NewFolder(), name,
                 Harness.Folder("Inbox", "IPF.Note", Harness.Mail("Lunch", "2024-03-04T12:30:00", "<p>At one.</p>")),
                 Harness.Folder("Contacts", "IPF.Contact",
                     Harness.Contact("Carol White", "555-0101", "555-0102", "carol@example.com"),
@@ -24,7 +24,7 @@ namespace SelbeRel._0_.Tests
 
         private static string Convert(string format, string folder)
         {
-            Harness.Prepare(format, Store(), folder);
+            Harness.Prepare(format, Store("Mailbox.pst"), folder);
             return Harness.RunToOutput() + "/" + format + "/Mailbox";
         }
 
@@ -58,6 +58,21 @@ namespace SelbeRel._0_.Tests
                 "Carol White ,555-0101 ,555-0102,carol@example.com,,",
                 "Dan Brown ,555-0201 ,555-0202,dan@example.com,,"
             }, lines);
+        }
+
+        [Theory]
+        [InlineData("VCF", "Contacts/Carol White.vcf")]
+        [InlineData("CSV", "Contacts.csv")]
+        [InlineData("ICS", "Calendar/Design review.ics")]
+        public void EachDataFileGetsItsOwnFolderBesideTheOthers(string format, string entry)
+        {
+            Harness.Prepare(format, Store("Work.pst"), "/Contacts", "/Calendar");
+            globalVar.pstPath.AddRange(new[] { Store("Clean.pst").Replace('/', '\\'), "/Contacts", "/Calendar" });
+            string output = Harness.RunToOutput() + "/" + format;
+
+            Assert.Equal(new[] { "Clean", "Work" }, Directory.GetDirectories(output).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.True(File.Exists(output + "/Work/" + entry));
+            Assert.True(File.Exists(output + "/Clean/" + entry));
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace SelbeRel._0_.Tests
             Assert.Equal("Quarterly report", message.Subject);
             Assert.Equal(2024, message.Date.Year);
             Assert.Contains("Figures attached.", message.HtmlBody);
-            Assert.Equal("figures.txt", message.Attachments.Single().ContentDisposition.FileName);
+            Assert.Equal(new[] { "figures.txt", null }, message.Attachments.Select(a => a.ContentDisposition.FileName));
+            Assert.Equal("Nameless", new StreamReader(((MimePart)message.Attachments.Last()).Content.Open()).ReadToEnd());
         }
 
         [Fact]

@@ -59,12 +59,12 @@ namespace SelbeRel._0_.Tests
         }
 
         /// <summary>
-        /// Two messages in Inbox, the first with a text attachment, and a subfolder
+        /// Two messages in Inbox, the first with a text attachment and a nameless one, and a subfolder
         /// </summary>
         public static string MailStore(string folder)
         {
             return Store(folder, "Mailbox.pst", Folder("Inbox", "IPF.Note",
-                Mail("Quarterly report", "2024-03-01T10:00:00", "<p>Figures attached.</p>", Attachment("figures.txt", "Figures")),
+                Mail("Quarterly report", "2024-03-01T10:00:00", "<p>Figures attached.</p>", Attachment("figures.txt", "Figures"), Attachment("", "Nameless")),
                 Mail("Lunch", "2024-03-04T12:30:00", "<p>At one.</p>"),
                 Folder("Projects", "IPF.Note", Mail("Kick-off", "2024-02-20T08:15:00", "<p>Monday.</p>"))));
         }

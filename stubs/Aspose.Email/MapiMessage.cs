@@ -115,7 +115,19 @@ namespace Aspose.Email.Mapi
                 BodyBuilder builder = new BodyBuilder { HtmlBody = Body };
                 foreach (MapiAttachment attachment in Attachments)
                 {
-                    builder.Attachments.Add(attachment.LongFileName, attachment.data);
+                    if (string.IsNullOrEmpty(attachment.LongFileName))
+                    {
+                        builder.Attachments.Add(new MimePart("application", "octet-stream")
+                        {
+                            Content = new MimeContent(new MemoryStream(attachment.data)),
+                            ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
+                            ContentTransferEncoding = ContentEncoding.Base64
+                        });
+                    }
+                    else
+                    {
+                        builder.Attachments.Add(attachment.LongFileName, attachment.data);
+                    }
                 }
                 message.Body = builder.ToMessageBody();
             }
