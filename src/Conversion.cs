@@ -141,7 +141,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -212,7 +212,7 @@ namespace SelbeRel._0_
                             }
                             catch
                             {
-                                subject = subject.Substring(0, subject.IndexOf(" "));
+                                subject = subject.Substring(0, subject.Contains(" ") ? subject.IndexOf(" ") : Math.Min(subject.Length, 50));
                                 msg.Save(tmpPath + subject + ".html", Aspose.Email.SaveOptions.DefaultHtml);
                             }
                             string htmlText = File.ReadAllText(tmpPath + subject + ".html");
@@ -479,7 +479,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -695,7 +695,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -911,7 +911,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -1146,7 +1146,7 @@ namespace SelbeRel._0_
                                 {
                                     Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                                     builder.SentDate.Since(globalVar.frmDate.Date);
-                                    builder.SentDate.Before(globalVar.toDate.Date);
+                                    builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                                     messageInfoCollection = fldr.GetContents(builder.GetQuery());
                                 }
                                 else
@@ -1317,7 +1317,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -1535,6 +1535,8 @@ namespace SelbeRel._0_
                                             catch
                                             {
                                                 MessageBox.Show("Lotus Notes is not properly configured or installed !!", "BelvoTo Outlook Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                globalVar.frmClose = true;
+                                                return;
                                             }
                                         }
                                     }
@@ -1567,7 +1569,7 @@ namespace SelbeRel._0_
                 noteDB.Title = "BelvoTo";
                 noteDB.GrantAccess("Default", Domino.ACLLEVEL.ACLLEVEL_READER);
                 noteDB = notesDbDirectory.OpenDatabase(destPath + nsfFileName + ".nsf", true);
-                subNsf(folderInfoCollection, msgPath, destPath, pst, session, noteDB, tmpPath, templateNDB, nsfFileName);
+                subNsf(folderInfoCollection, msgPath, destPath, pst, session, ref noteDB, tmpPath, templateNDB, nsfFileName);
                 pst.Dispose();
             }
             else
@@ -1610,7 +1612,7 @@ namespace SelbeRel._0_
                     else
                     {
                         Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection = pst.RootFolder.GetSubFolders();
-                        subNsf(folderInfoCollection, msgPol, destPath, pst, session, noteDB, tmpPath, templateNDB, nsfFileName);
+                        subNsf(folderInfoCollection, msgPol, destPath, pst, session, ref noteDB, tmpPath, templateNDB, nsfFileName);
                     }
                 }
                 pst.Dispose();
@@ -1620,7 +1622,7 @@ namespace SelbeRel._0_
             globalVar.frmClose = true;
         }
 
-        public static void subNsf(Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection, string msgPath, string savePath, Aspose.Email.Storage.Pst.PersonalStorage pst, NotesSession s, NotesDatabase db, string tmpPath, NotesDatabase template, string nsfFileName)
+        public static void subNsf(Aspose.Email.Storage.Pst.FolderInfoCollection folderInfoCollection, string msgPath, string savePath, Aspose.Email.Storage.Pst.PersonalStorage pst, NotesSession s, ref NotesDatabase db, string tmpPath, NotesDatabase template, string nsfFileName)
         {
             foreach (Aspose.Email.Storage.Pst.FolderInfo fldr in folderInfoCollection)
             {
@@ -1647,7 +1649,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -1693,7 +1695,7 @@ namespace SelbeRel._0_
                             if (globalVar.splitFile)
                             {
                                 double maxSize = 0;
-                                FileInfo nsf = new FileInfo(savePath + "\\" + nsfFileName + ".nsf");
+                                FileInfo nsf = new FileInfo(db.FilePath);
                                 if (globalVar.splitSize.Contains("MB"))
                                 {
                                     maxSize = Convert.ToDouble(globalVar.splitSize.Replace(" MB", "")) * 1024 * 1024;
@@ -1711,7 +1713,6 @@ namespace SelbeRel._0_
                                     db.Title = "BelvoTo";
                                     db.GrantAccess("Default", Domino.ACLLEVEL.ACLLEVEL_READER);
                                     db = notesDbDirectory.OpenDatabase(savePath + "\\" + nsfFileName + k + ".nsf", true);
-                                    nsfFileName = nsfFileName + k;
 
                                     k = k + 1;
                                 }
@@ -1796,7 +1797,7 @@ namespace SelbeRel._0_
                         if (fldr.HasSubFolders)
                         {
                             Aspose.Email.Storage.Pst.FolderInfoCollection infos = fldr.GetSubFolders();
-                            subNsf(infos, msgPath, savePath, pst, s, db, tmpPath, template, nsfFileName);
+                            subNsf(infos, msgPath, savePath, pst, s, ref db, tmpPath, template, nsfFileName);
                         }
                     }
                 }
@@ -1905,7 +1906,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -2185,7 +2186,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -2466,7 +2467,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -2733,7 +2734,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -2956,7 +2957,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -3217,7 +3218,7 @@ namespace SelbeRel._0_
                     {
                         Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder builder = new Aspose.Email.Storage.Pst.PersonalStorageQueryBuilder();
                         builder.SentDate.Since(globalVar.frmDate.Date);
-                        builder.SentDate.Before(globalVar.toDate.Date);
+                        builder.SentDate.Before(globalVar.toDate.Date.AddDays(1));
                         messageInfoCollection = fldr.GetContents(builder.GetQuery());
                     }
                     else
@@ -3715,6 +3716,7 @@ namespace SelbeRel._0_
                             }
 
                             document.Close();
+                            image.Dispose();
                         }
                         else if (pageName == ".pdf")
                         {
@@ -3838,7 +3840,11 @@ namespace SelbeRel._0_
                                 break;
                             }
                         }
-                        Aspose.Email.Mapi.MapiContact contact = (Aspose.Email.Mapi.MapiContact)pst.ExtractMessage(msgInfo).ToMapiMessageItem();
+                        Aspose.Email.Mapi.MapiContact contact = pst.ExtractMessage(msgInfo).ToMapiMessageItem() as Aspose.Email.Mapi.MapiContact;
+                        if (contact == null)
+                        {
+                            continue;
+                        }
                         bool doit = false;
                         if (globalVar.isFile)
                         {
@@ -4004,7 +4010,11 @@ namespace SelbeRel._0_
                                     break;
                                 }
                             }
-                            Aspose.Email.Mapi.MapiContact contact = (Aspose.Email.Mapi.MapiContact)pst.ExtractMessage(msgInfo).ToMapiMessageItem();
+                            Aspose.Email.Mapi.MapiContact contact = pst.ExtractMessage(msgInfo).ToMapiMessageItem() as Aspose.Email.Mapi.MapiContact;
+                            if (contact == null)
+                            {
+                                continue;
+                            }
                             bool doit = false;
                             if (globalVar.isFile)
                             {
@@ -4024,8 +4034,8 @@ namespace SelbeRel._0_
                             {
                                 try
                                 {
-                                    writer.WriteLine(contact.NameInfo.DisplayName + " ," + contact.Telephones.MobileTelephoneNumber + " ," + contact.Telephones.HomeTelephoneNumber
-                                        + "," + contact.ElectronicAddresses.Email1.EmailAddress + "," + "," + "");
+                                    writer.WriteLine(StringExtention.csvField(contact.NameInfo.DisplayName) + "," + StringExtention.csvField(contact.Telephones.MobileTelephoneNumber) + "," + StringExtention.csvField(contact.Telephones.HomeTelephoneNumber)
+                                        + "," + StringExtention.csvField(contact.ElectronicAddresses.Email1.EmailAddress) + "," + StringExtention.csvField(contact.ProfessionalInfo.CompanyName) + "," + StringExtention.csvField(contact.ProfessionalInfo.Title));
                                     globalVar.mailCount++;
                                 }
                                 catch
@@ -4112,7 +4122,10 @@ namespace SelbeRel._0_
                     }
                 }
             }
-            pstContact.Dispose();
+            if (pstContact != null)
+            {
+                pstContact.Dispose();
+            }
             pst.Dispose();
             globalVar.mailCount = globalVar.totMail;
             MessageBox.Show("Conversion Done Successfully!" + Environment.NewLine + "Your Output files are saved in your selected location", "BelvoTo Outlook Export", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -4218,7 +4231,11 @@ namespace SelbeRel._0_
                                 break;
                             }
                         }
-                        Aspose.Email.Mapi.MapiContact contact = (Aspose.Email.Mapi.MapiContact)pst.ExtractMessage(msgInfo).ToMapiMessageItem();
+                        Aspose.Email.Mapi.MapiContact contact = pst.ExtractMessage(msgInfo).ToMapiMessageItem() as Aspose.Email.Mapi.MapiContact;
+                        if (contact == null)
+                        {
+                            continue;
+                        }
                         bool doit = false;
                         if (globalVar.isFile)
                         {

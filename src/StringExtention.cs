@@ -11,5 +11,14 @@ namespace SelbeRel._0_
         {
             return new string(text.Where(c => c >= ' ' && "\\/:*?\"<>|".IndexOf(c) < 0).ToArray());
         }
+
+        /// <summary>
+        /// Turns a value into one CSV field: quoted, its quotes doubled, when it holds a comma, a quote or a line break
+        /// </summary>
+        public static string csvField(string text)
+        {
+            text = text ?? "";
+            return text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
+        }
     }
 }

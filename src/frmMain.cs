@@ -174,7 +174,12 @@ namespace SelbeRel._0_
                     ListViewItem item;
                     if (folderPath.Contains("Contact"))
                     {
-                        string name = ((Aspose.Email.Mapi.MapiContact)msg.ToMapiMessageItem()).NameInfo.DisplayName;
+                        Aspose.Email.Mapi.MapiContact contact = msg.ToMapiMessageItem() as Aspose.Email.Mapi.MapiContact;
+                        if (contact == null)
+                        {
+                            continue;
+                        }
+                        string name = contact.NameInfo.DisplayName;
                         item = new ListViewItem(new[] { name, "", "" }) { Tag = name };
                     }
                     else if (folderPath.Contains("Calendar"))

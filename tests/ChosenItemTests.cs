@@ -44,5 +44,15 @@ namespace SelbeRel._0_.Tests
 
             Assert.Equal(new[] { "Dan Brown.vcf" }, Directory.GetFiles(output).Select(Path.GetFileName));
         }
+
+        [Fact]
+        public void ContactsPstOfAChosenMessageWritesNothing()
+        {
+            string store = Harness.MailStore(Harness.NewFolder());
+            Harness.Prepare("PST", store);
+            Choose(store, "/Inbox", new DateTime(2024, 3, 4, 12, 30, 0).ToString());
+
+            Assert.Empty(Directory.GetFileSystemEntries(Harness.RunToOutput() + "/PST/Mailbox"));
+        }
     }
 }

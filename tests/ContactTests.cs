@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Aspose.Email.Storage.Pst;
 using Xunit;
 
@@ -8,15 +9,18 @@ namespace SelbeRel._0_.Tests
     public class ContactTests
     {
         /// <summary>
-        /// Inbox with mail, Contacts with two contacts, Calendar with two appointments
+        /// Inbox with mail, Contacts with three contacts and a distribution list, Calendar with two appointments
         /// </summary>
         private static string Store(string name)
         {
+            XElement eve = Harness.Contact("Evans, Eve", "555-0301", "555-0302", "eve@example.com");
+            eve.Add(new XAttribute("CompanyName", "Acme, Inc."), new XAttribute("Title", "Engineer"));
             return Harness.Store(Harness.NewFolder(), name,
                 Harness.Folder("Inbox", "IPF.Note", Harness.Mail("Lunch", "2024-03-04T12:30:00", "<p>At one.</p>")),
                 Harness.Folder("Contacts", "IPF.Contact",
                     Harness.Contact("Carol White", "555-0101", "555-0102", "carol@example.com"),
-                    Harness.Contact("Dan Brown", "555-0201", "555-0202", "dan@example.com")),
+                    Harness.Contact("Dan Brown", "555-0201", "555-0202", "dan@example.com"),
+                    eve, new XElement("Message", new XAttribute("MessageClass", "IPM.DistList"), new XAttribute("Subject", "Team"))),
                 Harness.Folder("Calendar", "IPF.Appointment",
                     Harness.Appointment("Design review", "2024-03-05T14:00:00", "2024-03-05T15:00:00"),
                     Harness.Appointment("Retrospective", "2024-03-08T09:30:00", "2024-03-08T10:00:00")));
@@ -55,8 +59,9 @@ namespace SelbeRel._0_.Tests
             Assert.Equal(new[]
             {
                 "Name,Phone,Home Phone,Email,Company,Job Title",
-                "Carol White ,555-0101 ,555-0102,carol@example.com,,",
-                "Dan Brown ,555-0201 ,555-0202,dan@example.com,,"
+                "Carol White,555-0101,555-0102,carol@example.com,,",
+                "Dan Brown,555-0201,555-0202,dan@example.com,,",
+                "\"Evans, Eve\",555-0301,555-0302,eve@example.com,\"Acme, Inc.\",Engineer"
             }, lines);
         }
 
@@ -83,7 +88,7 @@ namespace SelbeRel._0_.Tests
             using (PersonalStorage pst = PersonalStorage.FromFile(output + ".pst"))
             {
                 FolderInfo contacts = pst.RootFolder.GetSubFolder("Contacts");
-                Assert.Equal(new[] { "Carol White", "Dan Brown" }, contacts.GetContents()
+                Assert.Equal(new[] { "Carol White", "Dan Brown", "Evans, Eve" }, contacts.GetContents()
                     .Select(info => ((Aspose.Email.Mapi.MapiContact)pst.ExtractMessage(info).ToMapiMessageItem()).NameInfo.DisplayName));
             }
         }

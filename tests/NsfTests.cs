@@ -38,17 +38,18 @@ namespace SelbeRel._0_.Tests
         }
 
         [Fact]
-        public void SplitOptionStartsANewNsfOnceTheFirstReachesTheSize()
+        public void SplitOptionStartsANewNsfOnceTheFirstReachesTheSizeAndTheNextFolderGoesOnInIt()
         {
-            Harness.Prepare("NSF", Harness.MailStore(Harness.NewFolder()), "/Inbox");
+            Harness.Prepare("NSF", Harness.MailStore(Harness.NewFolder()), "/Inbox", "/Inbox/Projects");
             globalVar.splitFile = true;
-            globalVar.splitSize = "0.0001 MB";
+            globalVar.splitSize = "0.0004 MB";
             string[] nsfs = Directory.GetFiles(Harness.RunToOutput(), "*.nsf").OrderBy(n => n.Length).ToArray();
 
             Assert.Equal(2, nsfs.Length);
             Assert.Contains("Subject: Quarterly report", File.ReadAllText(nsfs[0]));
             Assert.DoesNotContain("Subject: Lunch", File.ReadAllText(nsfs[0]));
             Assert.Contains("Subject: Lunch", File.ReadAllText(nsfs[1]));
+            Assert.Contains("Subject: Kick-off", File.ReadAllText(nsfs[1]));
         }
     }
 }

@@ -37,6 +37,16 @@ namespace SelbeRel._0_.Tests
         }
 
         [Fact]
+        public void ASubjectTooLongForAFileNameWithNoSpaceIsCutToFiftyCharacters()
+        {
+            string subject = "Invoice" + new string('X', 293);
+            Harness.Prepare("PDF", Harness.Store(Harness.NewFolder(), "Mailbox.pst", Harness.Folder("Inbox", "IPF.Note", Harness.Mail(subject, "2024-03-01T10:00:00", "<p>Due.</p>"))), "/Inbox");
+            string output = Harness.RunToOutput() + "/PDF/Mailbox/Inbox";
+
+            Assert.Equal(1, new PdfReader(output + "/" + subject.Substring(0, 50) + ".pdf").NumberOfPages);
+        }
+
+        [Fact]
         public void EmbedAttachmentsPutsThemInsideTheMessagePdf()
         {
             string output = Convert(true, false, false);

@@ -33,14 +33,23 @@ namespace Aspose.Email.Mapi
         public MapiContactElectronicAddress Email1 { get; } = new MapiContactElectronicAddress();
     }
 
+    public class MapiContactProfessionalPropertySet
+    {
+        public string CompanyName { get; internal set; }
+
+        public string Title { get; internal set; }
+    }
+
     public class MapiContact : IMapiMessageItem
     {
-        internal MapiContact(string displayName, string mobileTelephoneNumber, string homeTelephoneNumber, string emailAddress)
+        internal MapiContact(string displayName, string mobileTelephoneNumber, string homeTelephoneNumber, string emailAddress, string companyName, string title)
         {
             NameInfo.DisplayName = displayName;
             Telephones.MobileTelephoneNumber = mobileTelephoneNumber;
             Telephones.HomeTelephoneNumber = homeTelephoneNumber;
             ElectronicAddresses.Email1.EmailAddress = emailAddress;
+            ProfessionalInfo.CompanyName = companyName;
+            ProfessionalInfo.Title = title;
         }
 
         public MapiContactNamePropertySet NameInfo { get; } = new MapiContactNamePropertySet();
@@ -48,6 +57,8 @@ namespace Aspose.Email.Mapi
         public MapiContactTelephonePropertySet Telephones { get; } = new MapiContactTelephonePropertySet();
 
         public MapiContactElectronicAddressPropertySet ElectronicAddresses { get; } = new MapiContactElectronicAddressPropertySet();
+
+        public MapiContactProfessionalPropertySet ProfessionalInfo { get; } = new MapiContactProfessionalPropertySet();
 
         public void Save(string path, ContactSaveFormat format)
         {
@@ -72,7 +83,9 @@ namespace Aspose.Email.Mapi
                 new XAttribute("DisplayName", NameInfo.DisplayName),
                 new XAttribute("MobileTelephoneNumber", Telephones.MobileTelephoneNumber),
                 new XAttribute("HomeTelephoneNumber", Telephones.HomeTelephoneNumber),
-                new XAttribute("EmailAddress", ElectronicAddresses.Email1.EmailAddress));
+                new XAttribute("EmailAddress", ElectronicAddresses.Email1.EmailAddress),
+                new XAttribute("CompanyName", ProfessionalInfo.CompanyName),
+                new XAttribute("Title", ProfessionalInfo.Title));
         }
     }
 }

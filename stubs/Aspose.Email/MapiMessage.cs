@@ -56,7 +56,7 @@ namespace Aspose.Email.Mapi
             switch (Text("MessageClass"))
             {
                 case "IPM.Contact":
-                    return new MapiContact(Text("DisplayName"), Text("MobileTelephoneNumber"), Text("HomeTelephoneNumber"), Text("EmailAddress"));
+                    return new MapiContact(Text("DisplayName"), Text("MobileTelephoneNumber"), Text("HomeTelephoneNumber"), Text("EmailAddress"), Text("CompanyName"), Text("Title"));
                 case "IPM.Appointment":
                     return new MapiCalendar(Subject, Date("StartDate"), Date("EndDate"), Text("Location"));
                 case "IPM.Task":

@@ -61,6 +61,8 @@ namespace Domino
 
         public string Title { get; set; }
 
+        public string FilePath => path;
+
         public NotesDatabase CreateFromTemplate(string server, string path, bool inherit, int maxSize)
         {
             File.WriteAllText(path, "");
